@@ -1,0 +1,20 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    public class ServiceWrapper<T>
+    {
+        private readonly ChannelFactory<T> factory;
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+        }
+
+        public T Channel
+        {
+            get { return factory.CreateChannel(); }
+        }
+    }
+}
