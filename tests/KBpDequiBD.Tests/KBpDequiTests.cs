@@ -52,6 +52,12 @@ namespace KBpDequiBD.Tests
             Assert.Equal(DBNull.Value, kb.AS_ApplyUpdates(proveedor, delta, 0, out ErrorCount, ref OwnerData));
         }
 
+        private object Leer(string proveedor)
+        {
+            object Params = DBNull.Value;
+            return kb.AS_GetRecords(proveedor, -1, out RecsOut, 0, null, ref Params, ref OwnerData);
+        }
+
         [Fact]
         public void ProgramLogin_DevuelveDatosDelServidor_OElRechazo()
         {
@@ -77,8 +83,7 @@ namespace KBpDequiBD.Tests
             Login("ana");
             Aplicar("Cambios", 1, 2);
             Aplicar("Cambios", 3);
-            object Params = DBNull.Value;
-            Assert.Equal(new byte[] { 1, 2, 3 }, kb.AS_GetRecords("Cambios", -1, out RecsOut, 0, null, ref Params, ref OwnerData));
+            Assert.Equal(new byte[] { 1, 2, 3 }, Leer("Cambios"));
             Assert.Equal(0, ErrorCount);
         }
 
@@ -165,8 +170,7 @@ namespace KBpDequiBD.Tests
         public void FallaDelServidor_EsCOMExceptionConSuMensaje()
         {
             Login("ana");
-            object Params = DBNull.Value;
-            COMException ex = Assert.Throws<COMException>(() => kb.AS_GetRecords("NoExiste", -1, out RecsOut, 0, null, ref Params, ref OwnerData));
+            COMException ex = Assert.Throws<COMException>(() => Leer("NoExiste"));
             Assert.Equal("Proveedor desconocido: NoExiste", ex.Message);
         }
 
@@ -176,8 +180,7 @@ namespace KBpDequiBD.Tests
             Login("ana");
             Aplicar("Reconexion", 9);
             Reiniciar();
-            object Params = DBNull.Value;
-            Assert.Equal(new byte[] { 9 }, kb.AS_GetRecords("Reconexion", -1, out RecsOut, 0, null, ref Params, ref OwnerData));
+            Assert.Equal(new byte[] { 9 }, Leer("Reconexion"));
             Assert.Equal(1, RecsOut);
         }
 
@@ -186,8 +189,7 @@ namespace KBpDequiBD.Tests
         {
             kb.ProgramLogin(new object[] { "" }, out pDataOUT, out pStError);
             Reiniciar();
-            object Params = DBNull.Value;
-            COMException ex = Assert.Throws<COMException>(() => kb.AS_GetRecords("Reconexion", -1, out RecsOut, 0, null, ref Params, ref OwnerData));
+            COMException ex = Assert.Throws<COMException>(() => Leer("Reconexion"));
             Assert.Equal("Falta el usuario", ex.Message);
         }
 
