@@ -19,8 +19,7 @@ namespace KBpDequiWCF
 
         public static void Main(string[] args)
         {
-            Abrir(int.Parse(args[0]));
-            Console.WriteLine("KBpDequiWCF escuchando en net.tcp://localhost:" + args[0] + "/IKBpDequiWCF");
+            Console.WriteLine("KBpDequiWCF escuchando en " + Abrir(int.Parse(args[0])).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 

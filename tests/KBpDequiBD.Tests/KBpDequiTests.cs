@@ -61,7 +61,7 @@ namespace KBpDequiBD.Tests
         [Fact]
         public void ProgramLogin_DevuelveDatosDelServidor_OElRechazo()
         {
-            Assert.Equal(0, kb.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
+            Login("ana");
             Assert.Equal("ana", ((object[])pDataOUT)[0]);
             Assert.IsType<DateTime>(((object[])pDataOUT)[1]);
 
