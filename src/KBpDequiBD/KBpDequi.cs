@@ -65,13 +65,9 @@ namespace KBpDequiBD
                     return DBNull.Value;
                 return m_return;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object m_return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (m_return == null)
-                    return DBNull.Value;
-                return m_return;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -475,13 +471,9 @@ namespace KBpDequiBD
                 pDataOUT = pDataOUTt;
                 return j;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                pDataINt = (object[])pDataIN;
-                j = com.EjecutarSQL(pDataINt, out pDataOUTt, out pStError);
-                pDataOUT = pDataOUTt;
-                return j;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -26,7 +26,7 @@ namespace KBpDequiWCF
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorKBpDequi));
-            host.AddServiceEndpoint(typeof(IKBpDequiWCF), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IKBpDequiWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + puerto + "/IKBpDequiWCF");
             host.Open();
             return host;
