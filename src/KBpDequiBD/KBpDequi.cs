@@ -130,11 +130,9 @@ namespace KBpDequiBD
                 Datat = new object[1];
                 Datat[0] = "";
             }
-            object m_return;
             try
             {
-                m_return = com.AS_DataRequest(ProviderName, Datat);
-                return m_return;
+                return com.AS_DataRequest(ProviderName, Datat);
             }
             catch (FaultException ex)
             {
@@ -143,8 +141,7 @@ namespace KBpDequiBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                m_return = com.AS_DataRequest(ProviderName, Datat);
-                return m_return;
+                return com.AS_DataRequest(ProviderName, Datat);
             }
             catch (TimeoutException ex)
             {
@@ -260,9 +257,8 @@ namespace KBpDequiBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_dataj = (object[])p_data_in;
                 object[] p_datajj;
-                int jj = com.ProgramLogin(p_dataj, out p_datajj, out p_txtError);
+                int jj = com.ProgramLogin((object[])p_data_in, out p_datajj, out p_txtError);
                 p_data_out = p_datajj;
                 return jj;
             }
@@ -374,9 +370,8 @@ namespace KBpDequiBD
         {
             try
             {
-                object[] d = (object[])pArrPrograma;
                 object[] dtt;
-                com.BuscarPathProgramaArreglo(d, pStParams, pStTipUsua, pStCodUsua, out dtt);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dtt);
                 pDataOUT = dtt;
             }
             catch (FaultException ex)
@@ -401,9 +396,7 @@ namespace KBpDequiBD
         {
             try
             {
-                object[] d = (object[])pDataIN;
-                int j = com.GenerarRMT(d);
-                return j;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -427,8 +420,7 @@ namespace KBpDequiBD
         {
             try
             {
-                object[] dt = (object[])pDataIN;
-                com.AsignaEmpresa(dt);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -450,12 +442,11 @@ namespace KBpDequiBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pDataINt, pDataOUTt;
+            object[] pDataOUTt;
             int j;
             try
             {
-                pDataINt = (object[])pDataIN;
-                j = com.EjecutarSQL(pDataINt, out pDataOUTt, out pStError);
+                j = com.EjecutarSQL((object[])pDataIN, out pDataOUTt, out pStError);
                 pDataOUT = pDataOUTt;
                 return j;
             }
@@ -466,8 +457,7 @@ namespace KBpDequiBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                pDataINt = (object[])pDataIN;
-                j = com.EjecutarSQL(pDataINt, out pDataOUTt, out pStError);
+                j = com.EjecutarSQL((object[])pDataIN, out pDataOUTt, out pStError);
                 pDataOUT = pDataOUTt;
                 return j;
             }
