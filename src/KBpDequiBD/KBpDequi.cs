@@ -257,10 +257,10 @@ namespace KBpDequiBD
             try
             {
                 g_data_in = p_data_in;
-                object[] p_datajj;
-                int jj = com.ProgramLogin((object[])p_data_in, out p_datajj, out p_txtError);
-                p_data_out = p_datajj;
-                return jj;
+                object[] pDataOUTt;
+                int j = com.ProgramLogin((object[])p_data_in, out pDataOUTt, out p_txtError);
+                p_data_out = pDataOUTt;
+                return j;
             }
             catch (FaultException ex)
             {
@@ -286,19 +286,19 @@ namespace KBpDequiBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] d;
+            object[] pDataINt;
             if (pDataIN is DBNull)
             {
-                d = new object[1];
-                d[0] = "";
+                pDataINt = new object[1];
+                pDataINt[0] = "";
             }
-            else d = (object[])pDataIN;
+            else pDataINt = (object[])pDataIN;
             try
             {
-                object[] dtt;
-                int jj = com.Generic(d, out dtt);
-                pDataOUT = dtt;
-                return jj;
+                object[] pDataOUTt;
+                int j = com.Generic(pDataINt, out pDataOUTt);
+                pDataOUT = pDataOUTt;
+                return j;
             }
             catch (FaultException ex)
             {
@@ -370,9 +370,9 @@ namespace KBpDequiBD
         {
             try
             {
-                object[] dtt;
-                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dtt);
-                pDataOUT = dtt;
+                object[] pDataOUTt;
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTt);
+                pDataOUT = pDataOUTt;
             }
             catch (FaultException ex)
             {
